@@ -42,6 +42,7 @@ public class AgeSelectorScript : MonoBehaviour {
     // Use this for initialization
     void Start () {
         dBManager = new DBManager();
+        StartCoroutine(dBManager.CreateDatabase());
         GameState.Instance.ActiveUserLanguaje = dBManager.getLanguaje().Replace("_DEMO", "");
 
         Debug.Log("verison languaje: "+GameState.Instance.ActiveUserLanguaje);

@@ -155,13 +155,13 @@ public class Zipit : MonoBehaviour
         ZipInputStream ZipStream = new ZipInputStream(SrcStream);
         ZipEntry ZipEntry = ZipStream.GetNextEntry();
         // Throws before any file is created when the entry name would resolve outside DstFile.
-        if (!IsInsideFolder(DstFile + "\\", DstFile + "\\" + ZipEntry.Name))
+        if (!IsInsideFolder(DstFile + "/", DstFile + "/" + ZipEntry.Name))
         {
             ZipStream.Close();
             SrcStream.Close();
             throw new IOException("Zip entry points outside the destination folder: " + ZipEntry.Name);
         }
-        FileStream DstStream = new FileStream(DstFile+"\\" + ZipEntry.Name, FileMode.Create, FileAccess.Write);
+        FileStream DstStream = new FileStream(DstFile+"/" + ZipEntry.Name, FileMode.Create, FileAccess.Write);
 
         int Readed;
         byte[] Buffer = new byte[4096];
