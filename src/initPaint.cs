@@ -9,7 +9,7 @@ public class initPaint : MonoBehaviour {
 	void Start () {
 		Texture2D backgroundTexture = new Texture2D(128, 128);
 		GameObject background = new GameObject();
-		background.GetComponent<Renderer>().material.mainTexture = backgroundTexture;
+		background.AddComponent<MeshRenderer>().material.mainTexture = backgroundTexture;
 		for (int y = 0; y < backgroundTexture.height; ++y)
 		{
 			for (int x = 0; x < backgroundTexture.width; ++x)
