@@ -115,7 +115,12 @@ public class VideoPentagramaScript : MonoBehaviour
 
     public void time()
     {
-
+        // Seeks only while the user drags the slider; it runs from 0 to 1 as a fraction of the
+        // clip, as in ImagenPentagramaScript.
+        if (dragging)
+        {
+            audio.time = Mathf.Clamp(posicionSlider.value, 0f, 1f) * audio.clip.length;
+        }
     }
 
     public void desselec()
@@ -128,13 +133,56 @@ public class VideoPentagramaScript : MonoBehaviour
 
     public IEnumerator loadSong(string url,string urlImage)
     {
-  
-        yield return 0;
+        revButton();
+        desselec();
+
+        audio.Stop();
+        audioTool.SetActive(false);
+
+        loadImage(urlImage);
+
+        // The track URLs from loadData are plain paths, and WWW reads local files only through a
+        // file:// URL.
+        url = "file:///" + url;
+        url = url.Replace(" ", "%20");
+
+        Debug.Log("URL_ " + url);
+
+        WWW www = new WWW(url);
+        yield return www;
+
+        while (!www.isDone)
+        {
+            yield return 0;
+        }
+
+        // if there is an error, finish generating clip
+        if (www.error != null)
+        {
+            Debug.Log("Error: Can't laod movie! - " + www.error);
+            yield break;
+        }
+
+        audio.clip = www.GetAudioClip(false);
+
+        audioTool.SetActive(true);
     }
 
     public void tooglePlay()
     {
- 
+        if (audio.isPlaying)
+        {
+            audio.Pause();
+            batonPlay.sprite = btnPlay;
+        }
+        else
+        {
+            audio.Play();
+            batonPlay.sprite = btnPause;
+
+            imgVideo.gameObject.SetActive(true);
+            placeholder.gameObject.SetActive(false);
+        }
     }
  
 
@@ -170,5 +218,32 @@ public class VideoPentagramaScript : MonoBehaviour
 
     public void loadImage(string filePath)
     {
+        Texture2D txtFondo = null;
+        if (File.Exists(filePath))
+        {
+            byte[] getData = File.ReadAllBytes(filePath);
+            txtFondo = new Texture2D(2, 2);
+            txtFondo.LoadImage(getData);
+
+            placeholder.texture = txtFondo;
+            imgVideo.texture = txtFondo;
+
+            // Fits the picture inside 1682x900 with its aspect ratio kept, as the pictures with
+            // music screen does above its audio tool.
+            Vector2 fondoTam = new Vector2(1682, 900);
+            Vector2 ajusti;
+
+            if ((fondoTam.x / txtFondo.width) < (fondoTam.y / txtFondo.height))
+            {
+                ajusti = new Vector2(fondoTam.x / txtFondo.width, fondoTam.x / txtFondo.width);
+            }
+            else
+            {
+                ajusti = new Vector2(fondoTam.y / txtFondo.height, fondoTam.y / txtFondo.height);
+            }
+
+            placeholder.GetComponent<RectTransform>().sizeDelta = new Vector2(txtFondo.width * ajusti.x, txtFondo.height * ajusti.y);
+            imgVideo.GetComponent<RectTransform>().sizeDelta = new Vector2(txtFondo.width * ajusti.x, txtFondo.height * ajusti.y);
+        }
     }
 }
