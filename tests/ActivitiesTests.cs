@@ -3,7 +3,6 @@ using System.Buffers.Binary;
 using System.Collections;
 using System.Collections.Generic;
 using System.Collections.Specialized;
-using System.Diagnostics;
 using System.IO;
 using System.IO.Compression;
 using System.Linq;
@@ -19,9 +18,7 @@ public class ActivitiesTests : IDisposable
     // A fresh data folder with the activity's data; files go under <data>/<age>_<language>/.
     void Setup(string fondos, string pistas)
     {
-        dir = Path.Combine(Path.GetTempPath(), "acts-" + Guid.NewGuid().ToString("N"));
-        Environment.SetEnvironmentVariable("UNITY_PERSISTENT_DATA_PATH", dir);
-        EngineHost.Reset();
+        dir = TestSetup.FreshDataFolder();
         GameState.Instance.ActiveUserAge = 3;
         GameState.Instance.ActiveUserLanguaje = "ES";
         folder = Path.Combine(dir, "3_ES");
@@ -98,16 +95,6 @@ public class ActivitiesTests : IDisposable
         return n * 1152 / 44100f;
     }
 
-    // Steps at least once (Start runs on the first step), then until the screen shows the result.
-    static void StepUntil(Func<bool> done)
-    {
-        Stopwatch watch = Stopwatch.StartNew();
-        do
-            EngineHost.Step();
-        while (!done() && watch.Elapsed.TotalSeconds < 10);
-        Assert.True(done());
-    }
-
     static List<T> Tabs<T>() where T : Component
     {
         return EngineHost.Objects.Where(o => o.name.EndsWith("(Clone)") && o.GetComponent<T>() != null).Select(o => o.GetComponent<T>()).ToList();
@@ -145,7 +132,7 @@ public class ActivitiesTests : IDisposable
         float length = Mp3("uno.mp3", 8);
         Mp3("dos.mp3", 3);
         ImagenPentagramaScript screen = Scenes.PicturesMusic();
-        StepUntil(() => screen.audioTool.activeSelf);
+        TestSetup.Settle(() => screen.audioTool.activeSelf);
 
         List<PestanyaImagenPentagramaScript> tabs = Tabs<PestanyaImagenPentagramaScript>();
         Assert.Equal(new[] { "Uno", "Dos" }, tabs.Select(t => t.tituloPestanya.text));
@@ -178,7 +165,7 @@ public class ActivitiesTests : IDisposable
         float dos = Mp3("dos.mp3", 4);
         VideoPentagramaScript song = Scenes.Song();
         song.StartCoroutine(song.loadData(GameState.Instance.GameData));
-        StepUntil(() => song.audioTool.activeSelf);
+        TestSetup.Settle(() => song.audioTool.activeSelf);
 
         List<PestanyaVideoPentagramaScript> tabs = Tabs<PestanyaVideoPentagramaScript>();
         Assert.Equal(2, tabs.Count);
@@ -188,7 +175,7 @@ public class ActivitiesTests : IDisposable
 
         tabs[1].loadThisSong();
         Assert.False(song.audioTool.activeSelf);
-        StepUntil(() => song.audioTool.activeSelf);
+        TestSetup.Settle(() => song.audioTool.activeSelf);
         Assert.Equal(dos, song.audio.clip.length, 0.01);
         Assert.Same(song.imgVideo.texture, song.placeholder.texture);
         Assert.Equal(2, song.imgVideo.texture.width);
@@ -221,7 +208,7 @@ public class ActivitiesTests : IDisposable
         Application.logMessageReceived += log;
         tabs[0].loadThisSong();
         Assert.False(song.audio.isPlaying);
-        StepUntil(() => logs.Any(l => l.StartsWith("Error: Can't laod movie!")));
+        TestSetup.Settle(() => logs.Any(l => l.StartsWith("Error: Can't laod movie!")));
         Application.logMessageReceived -= log;
         Assert.False(song.audioTool.activeSelf);
         Assert.Same(song.btnPlay, song.batonPlay.sprite);

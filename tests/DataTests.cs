@@ -8,10 +8,7 @@ public class DataTests
 {
     static DBManager NewDatabase(string edition = "VAL")
     {
-        string dir = Path.Combine(Path.GetTempPath(), "data-" + Guid.NewGuid().ToString("N"));
-        Directory.CreateDirectory(dir);
-        Environment.SetEnvironmentVariable("UNITY_PERSISTENT_DATA_PATH", dir);
-        EngineHost.Reset();
+        TestSetup.FreshDataFolder();
         GameState.Instance.ActiveUserLanguaje = edition;
         DBManager db = new DBManager();
         var create = db.CreateDatabase();

@@ -1,8 +1,6 @@
 using System;
 using System.IO;
 using System.IO.Compression;
-using System.Net;
-using System.Net.Sockets;
 using System.Threading;
 using UnityEngine;
 using Xunit;
@@ -12,6 +10,7 @@ public class DownloadsTests : IDisposable
 {
     readonly string root = Path.Combine(Path.GetTempPath(), "downloads-" + Guid.NewGuid().ToString("N"));
     readonly string bucket;
+    readonly string data;
     readonly StoreServer server;
     readonly panelDescargasScript panel;
     readonly ItemDescargableScript demo = new ItemDescargableScript { Cuaderno = "1_VAL_DEMO" };
@@ -22,22 +21,9 @@ public class DownloadsTests : IDisposable
         Directory.CreateDirectory(bucket);
         Directory.CreateDirectory(root + "/store/catalog.example/Andantino/VAL");
         File.WriteAllText(root + "/store/catalog.example/Andantino/VAL/Book1.json", "3");
-        var probe = new TcpListener(IPAddress.Loopback, 0);
-        probe.Start();
-        int port = ((IPEndPoint)probe.LocalEndpoint).Port;
-        probe.Stop();
-        server = new StoreServer(port, root + "/store");
-        server.Start();
-        Environment.SetEnvironmentVariable("UNITY_WWW_BASE", "http://127.0.0.1:" + port);
-        Environment.SetEnvironmentVariable("UNITY_PERSISTENT_DATA_PATH", root + "/data");
-        Directory.CreateDirectory(root + "/data");
-        EngineHost.Reset();
-
-        GameState.Instance.ActiveUserLanguaje = "VAL";
-        DBManager db = new DBManager();
-        var create = db.CreateDatabase();
-        while (create.MoveNext()) { }
-        db.updateLanguaje();
+        server = TestSetup.StartStore(root + "/store");
+        data = TestSetup.FreshDataFolder();
+        TestSetup.StoreEdition("VAL");
 
         AgeSelectorScript home = Scenes.Home();
         EngineHost.Step();
@@ -58,14 +44,13 @@ public class DownloadsTests : IDisposable
             page.Write("do re mi");
     }
 
-    // Steps frames, the replies arriving in real time, for a while or until done() holds.
-    static void Settle(Func<bool> done, double seconds = 10)
+    // Half a second of frames, for anything on its way to arrive.
+    static void Wait()
     {
-        DateTime until = DateTime.UtcNow.AddSeconds(seconds);
-        while (!done() && DateTime.UtcNow < until)
+        for (int i = 0; i < 50; i++)
         {
             EngineHost.Step();
-            Thread.Sleep(1);
+            Thread.Sleep(10);
         }
     }
 
@@ -79,10 +64,10 @@ public class DownloadsTests : IDisposable
         Assert.Matches(@"^\d+ %$", panel.percentTxt.text);
         Assert.True(panel.descarga.activeSelf);
 
-        Settle(() => panel.demoBtn.text == Utilities.getLocalizedMessage("ver_demo"));
+        TestSetup.Settle(() => panel.demoBtn.text == Utilities.getLocalizedMessage("ver_demo"));
         Assert.Equal("Veure la demo", panel.demoBtn.text);
-        Assert.Equal("do re mi", File.ReadAllText(root + "/data/1_VAL_DEMO/Unidad1/pagina1.txt"));
-        Assert.False(File.Exists(root + "/data/1_VAL_DEMO.zip"));
+        Assert.Equal("do re mi", File.ReadAllText(data + "/1_VAL_DEMO/Unidad1/pagina1.txt"));
+        Assert.False(File.Exists(data + "/1_VAL_DEMO.zip"));
         Assert.False(panel.panelDescargando.activeSelf);
         DBManager db = new DBManager();
         Assert.False(db.shouldUpdateCuaderno("1_VAL_DEMO", 3));
@@ -93,11 +78,11 @@ public class DownloadsTests : IDisposable
     public void MissingZipShowsTheDownloadError()
     {
         panel.descargarDemo();
-        Settle(() => panel.percentTxt.text == "Error");
+        TestSetup.Settle(() => panel.percentTxt.text == "Error");
         Assert.True(panel.panelNoIternet.activeSelf);
         Assert.Equal(Utilities.getLocalizedMessage("err_descarga"), panel.panelNoIternetTxt.text);
         Assert.Equal(-1, DownloadsManager.Instance.isDownloadingPack(demo).DownloadProgress);
-        Assert.False(Directory.Exists(root + "/data/1_VAL_DEMO"));
+        Assert.False(Directory.Exists(data + "/1_VAL_DEMO"));
     }
 
     [Fact]
@@ -105,11 +90,11 @@ public class DownloadsTests : IDisposable
     {
         Zip("1_VAL_TABLET.zip");
         panel.descargar();
-        Settle(() => false, 0.5);
+        Wait();
         Assert.Single(EngineHost.OpenedUrls);
         Assert.StartsWith("https://store.example/", EngineHost.OpenedUrls[0]);
         Assert.Null(DownloadsManager.Instance.isDownloadingPack(new ItemDescargableScript { Cuaderno = "1_VAL" }));
-        Assert.False(Directory.Exists(root + "/data/1_VAL"));
+        Assert.False(Directory.Exists(data + "/1_VAL"));
     }
 
     [Fact]
@@ -121,7 +106,7 @@ public class DownloadsTests : IDisposable
         panel.close();
         Assert.Null(DownloadsManager.Instance.isDownloadingPack(demo));
         Assert.False(panel.gameObject.activeSelf);
-        Settle(() => false, 0.5);
-        Assert.False(Directory.Exists(root + "/data/1_VAL_DEMO"));
+        Wait();
+        Assert.False(Directory.Exists(data + "/1_VAL_DEMO"));
     }
 }

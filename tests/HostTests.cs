@@ -7,17 +7,9 @@ using Xunit;
 
 public class HostTests
 {
-    static void Fresh()
-    {
-        string dir = Path.Combine(Path.GetTempPath(), "host-" + Guid.NewGuid().ToString("N"));
-        Directory.CreateDirectory(dir);
-        Environment.SetEnvironmentVariable("UNITY_PERSISTENT_DATA_PATH", dir);
-        EngineHost.Reset();
-    }
-
     static GameObject FadeScreen()
     {
-        Fresh();
+        TestSetup.FreshDataFolder();
         return Scenes.Fade();
     }
 
@@ -70,7 +62,7 @@ public class HostTests
     [Fact]
     public void HomeOnANewDataFolderStartsWithoutErrorAndAsksForTheVersionsScene()
     {
-        Fresh();
+        TestSetup.FreshDataFolder();
         List<string> errors = new List<string>();
         Application.LogCallback onLog = (text, stack, type) =>
         {

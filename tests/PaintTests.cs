@@ -6,18 +6,10 @@ using Xunit;
 
 public class PaintTests
 {
-    static void Fresh()
-    {
-        string dir = Path.Combine(Path.GetTempPath(), "paint-" + Guid.NewGuid().ToString("N"));
-        Directory.CreateDirectory(dir);
-        Environment.SetEnvironmentVariable("UNITY_PERSISTENT_DATA_PATH", dir);
-        EngineHost.Reset();
-    }
-
     // The paint screen with a 64x64 outline: one black vertical line at x = 32.
     static ControllerPaintMenu Open(CPKPicture.CPKColouringType type, out CPKPicture pic)
     {
-        Fresh();
+        TestSetup.FreshDataFolder();
         ControllerPaintMenu menu = Scenes.Paint();
         pic = menu.Painter.GetComponent<CPKPicture>();
         pic.type = type;
@@ -128,7 +120,7 @@ public class PaintTests
 
     static GameObject Touch()
     {
-        Fresh();
+        TestSetup.FreshDataFolder();
         GameObject root = Scenes.Touch();
         EngineHost.Step();
         return root;

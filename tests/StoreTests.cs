@@ -1,9 +1,6 @@
 using System;
 using System.IO;
 using System.Linq;
-using System.Net;
-using System.Net.Sockets;
-using System.Threading;
 using UnityEngine;
 using Xunit;
 
@@ -11,6 +8,7 @@ using Xunit;
 public class StoreTests : IDisposable
 {
     readonly string root = Path.Combine(Path.GetTempPath(), "store-" + Guid.NewGuid().ToString("N"));
+    readonly string data;
     readonly StoreServer server;
     readonly AgeSelectorScript home;
     readonly DBManager db;
@@ -20,24 +18,11 @@ public class StoreTests : IDisposable
 
     public StoreTests()
     {
-        Directory.CreateDirectory(root + "/data");
         Directory.CreateDirectory(root + "/store/catalog.example/Andantino/VAL");
-        var probe = new TcpListener(IPAddress.Loopback, 0);
-        probe.Start();
-        int port = ((IPEndPoint)probe.LocalEndpoint).Port;
-        probe.Stop();
-        server = new StoreServer(port, root + "/store");
-        server.Start();
+        server = TestSetup.StartStore(root + "/store");
         customer = server.AddAccount("ana@example.org", "secret");
-        Environment.SetEnvironmentVariable("UNITY_WWW_BASE", "http://127.0.0.1:" + port);
-        Environment.SetEnvironmentVariable("UNITY_PERSISTENT_DATA_PATH", root + "/data");
-        EngineHost.Reset();
-
-        GameState.Instance.ActiveUserLanguaje = "VAL";
-        db = new DBManager();
-        var create = db.CreateDatabase();
-        while (create.MoveNext()) { }
-        db.updateLanguaje();
+        data = TestSetup.FreshDataFolder();
+        db = TestSetup.StoreEdition("VAL");
         isbns = IdentificadoresAppScript.getIsbns();
 
         home = Scenes.Home();
@@ -49,18 +34,7 @@ public class StoreTests : IDisposable
         server.Stop();
         Environment.SetEnvironmentVariable("UNITY_WWW_BASE", null);
         Directory.Delete(root, true);
-    }
-
-    // Steps frames (the replies arrive in real time) until done() holds.
-    static void Settle(Func<bool> done)
-    {
-        DateTime until = DateTime.UtcNow.AddSeconds(20);
-        while (!done() && DateTime.UtcNow < until)
-        {
-            EngineHost.Step();
-            Thread.Sleep(1);
-        }
-        Assert.True(done(), "the coroutine did not end");
+        Directory.Delete(data, true);
     }
 
     void SignIn(string mail, string password)
@@ -69,7 +43,7 @@ public class StoreTests : IDisposable
         home.password.text = password;
         home.login();
         EngineHost.Step();
-        Settle(() => !home.userPanelState.activeSelf);
+        TestSetup.Settle(() => !home.userPanelState.activeSelf);
     }
 
     [Fact]
@@ -109,7 +83,7 @@ public class StoreTests : IDisposable
         Assert.Empty(server.Devices(english));
 
         home.goUser();
-        Settle(() => !home.spinnerPanelState.activeSelf);
+        TestSetup.Settle(() => !home.spinnerPanelState.activeSelf);
         Assert.DoesNotContain(device, server.Devices(first));
         Assert.DoesNotContain(device, server.Devices(second));
         Assert.Empty(db.getProducts());
@@ -135,15 +109,15 @@ public class StoreTests : IDisposable
     {
         for (int book = 1; book <= 3; book++)
         {
-            Directory.CreateDirectory(root + "/data/" + book + "_VAL");
+            Directory.CreateDirectory(data + "/" + book + "_VAL");
             db.cuadernoDescargado(book + "_VAL", book == 1 ? 1 : 2);
         }
         File.WriteAllText(root + "/store/catalog.example/Andantino/VAL/Book1.json", "2");
         File.WriteAllText(root + "/store/catalog.example/Andantino/VAL/Book2.json", "2");
 
         SignIn("ana@example.org", "secret");
-        Assert.False(Directory.Exists(root + "/data/1_VAL"));
-        Assert.True(Directory.Exists(root + "/data/2_VAL"));
-        Assert.True(Directory.Exists(root + "/data/3_VAL")); // no catalog entry: kept
+        Assert.False(Directory.Exists(data + "/1_VAL"));
+        Assert.True(Directory.Exists(data + "/2_VAL"));
+        Assert.True(Directory.Exists(data + "/3_VAL")); // no catalog entry: kept
     }
 }
