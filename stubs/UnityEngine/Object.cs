@@ -31,15 +31,13 @@ namespace UnityEngine
         }
         internal virtual void DestroyObject() => destroyed = true;
 
-        public static Object Instantiate(Object original) => Clone(original);
-        public static Object Instantiate(Object original, Vector3 position, Quaternion rotation) => Place(Clone(original), position, rotation);
         public static T Instantiate<T>(T original) where T : Object => (T)Clone(original);
         public static T Instantiate<T>(T original, Vector3 position, Quaternion rotation) where T : Object => (T)Place(Clone(original), position, rotation);
 
         static Object Place(Object copy, Vector3 position, Quaternion rotation)
         {
             Transform t = copy is GameObject g ? g.transform : (copy as Component)?.transform;
-            if (t != null) { t.position = position; t.rotation = rotation; }
+            if (t != null) { t.position = position; t.eulerAngles = rotation.eulerAngles; }
             return copy;
         }
 

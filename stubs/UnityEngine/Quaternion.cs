@@ -1,4 +1,4 @@
-// Stand-in for the engine's Quaternion value type (identity and Euler; the stand-in Transform keeps Euler angles).
+// Stand-in for the engine's Quaternion value type (identity and its Euler angles; the stand-in Transform keeps Euler angles).
 using System;
 
 namespace UnityEngine
@@ -14,20 +14,7 @@ namespace UnityEngine
 
         public static Quaternion identity => new Quaternion(0, 0, 0, 1);
 
-        // Rotation about z, then x, then y (degrees), as the engine composes Euler angles.
-        public static Quaternion Euler(float x, float y, float z)
-        {
-            double hx = x * Math.PI / 360, hy = y * Math.PI / 360, hz = z * Math.PI / 360;
-            double cx = Math.Cos(hx), sx = Math.Sin(hx), cy = Math.Cos(hy), sy = Math.Sin(hy), cz = Math.Cos(hz), sz = Math.Sin(hz);
-            return new Quaternion(
-                (float)(cy * sx * cz + sy * cx * sz),
-                (float)(sy * cx * cz - cy * sx * sz),
-                (float)(cy * cx * sz - sy * sx * cz),
-                (float)(cy * cx * cz + sy * sx * sz));
-        }
-        public static Quaternion Euler(Vector3 euler) => Euler(euler.x, euler.y, euler.z);
-
-        // Angles in degrees, 0..360, for the same z-x-y order.
+        // Angles in degrees, 0..360, in the engine's z-x-y order.
         public Vector3 eulerAngles
         {
             get
@@ -44,12 +31,6 @@ namespace UnityEngine
             float d = (float)(radians * 180.0 / Math.PI) % 360f;
             return d < 0 ? d + 360f : d;
         }
-
-        public static Quaternion operator *(Quaternion a, Quaternion b) => new Quaternion(
-            a.w * b.x + a.x * b.w + a.y * b.z - a.z * b.y,
-            a.w * b.y + a.y * b.w + a.z * b.x - a.x * b.z,
-            a.w * b.z + a.z * b.w + a.x * b.y - a.y * b.x,
-            a.w * b.w - a.x * b.x - a.y * b.y - a.z * b.z);
 
         public bool Equals(Quaternion o) => x.Equals(o.x) && y.Equals(o.y) && z.Equals(o.z) && w.Equals(o.w);
         public override bool Equals(object other) => other is Quaternion q && Equals(q);

@@ -1,10 +1,9 @@
 // Stand-in for the engine's Transform and RectTransform (positions through parents' scale; rotation kept as Euler angles, ignored for positions).
-using System.Collections;
 using System.Collections.Generic;
 
 namespace UnityEngine
 {
-    public class Transform : Component, IEnumerable
+    public class Transform : Component
     {
         internal Transform parentT;
         internal readonly List<Transform> children = new List<Transform>();
@@ -30,11 +29,8 @@ namespace UnityEngine
             get => parentT == null ? localEuler : Normalize(parentT.eulerAngles + localEuler);
             set => localEuler = Normalize(parentT == null ? value : value - parentT.eulerAngles);
         }
-        public Quaternion localRotation { get => Quaternion.Euler(localEuler); set => localEulerAngles = value.eulerAngles; }
-        public Quaternion rotation { get => Quaternion.Euler(eulerAngles); set => eulerAngles = value.eulerAngles; }
 
         public void Rotate(Vector3 eulers) => localEulerAngles = localEuler + eulers;
-        public void Rotate(float x, float y, float z) => Rotate(new Vector3(x, y, z));
 
         public Transform parent { get => parentT; set => SetParent(value, true); }
         public void SetParent(Transform p) => SetParent(p, true);
@@ -55,10 +51,6 @@ namespace UnityEngine
             }
             if (wasActive != gameObject.activeInHierarchy) EngineHost.ActivationChanged(gameObject, !wasActive);
         }
-
-        public int childCount => children.Count;
-        public Transform GetChild(int index) => children[index];
-        public IEnumerator GetEnumerator() => children.ToArray().GetEnumerator();
 
         // A direct child by name, or a path "a/b" through children.
         public Transform Find(string n)
