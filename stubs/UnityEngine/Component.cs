@@ -1,6 +1,4 @@
 // Stand-in for the engine's Component and Behaviour.
-using System;
-
 namespace UnityEngine
 {
     public class Component : Object
@@ -14,14 +12,8 @@ namespace UnityEngine
             get => go != null ? go.name : base.name;
             set { if (go != null) go.name = value; else base.name = value; }
         }
-        public string tag { get => go.tag; set => go.tag = value; }
 
         public T GetComponent<T>() => go.GetComponent<T>();
-        public Component GetComponent(Type type) => go.GetComponent(type);
-        public T[] GetComponents<T>() => go.GetComponents<T>();
-        public T GetComponentInChildren<T>() => go.GetComponentInChildren<T>();
-        public void SendMessage(string methodName) => go.SendMessage(methodName);
-        public void SendMessage(string methodName, object value) => go.SendMessage(methodName, value);
 
         // Called on a fresh MemberwiseClone made by Instantiate.
         internal virtual void ResetForClone(GameObject owner)

@@ -14,7 +14,6 @@ namespace UnityEngine
         };
 
         public static T FromJson<T>(string json) => JsonSerializer.Deserialize<T>(json, options);
-        public static string ToJson(object obj) => JsonSerializer.Serialize(obj, obj.GetType(), options);
 
         sealed class LenientString : JsonConverter<string>
         {

@@ -28,12 +28,6 @@ namespace UnityEngine
             if (routine != null && routine.owner == this) routine.done = true;
         }
 
-        public void StopCoroutine(IEnumerator routine)
-        {
-            foreach (var c in EngineHost.coroutines)
-                if (c.owner == this && c.root == routine) c.done = true;
-        }
-
         public void StopAllCoroutines()
         {
             foreach (var c in EngineHost.coroutines)
@@ -72,7 +66,6 @@ namespace UnityEngine
     public sealed class Coroutine : YieldInstruction
     {
         internal readonly MonoBehaviour owner;
-        internal readonly IEnumerator root;
         readonly Stack<IEnumerator> stack = new Stack<IEnumerator>();
         object waitingFor;
         double resumeAt;
@@ -82,7 +75,6 @@ namespace UnityEngine
         internal Coroutine(MonoBehaviour owner, IEnumerator routine)
         {
             this.owner = owner;
-            root = routine;
             stack.Push(routine);
             lastFrame = Time.frameCount;
         }

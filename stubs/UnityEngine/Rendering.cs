@@ -27,8 +27,6 @@ namespace UnityEngine
         Material shared;
         bool instanced;
 
-        public bool enabled { get; set; } = true;
-
         public Material sharedMaterial
         {
             get => shared;
@@ -63,7 +61,6 @@ namespace UnityEngine
     public class SpriteRenderer : Renderer
     {
         public Sprite sprite { get; set; }
-        public Color color { get; set; } = Color.white;
     }
 
     public class Mesh : Object
@@ -78,6 +75,5 @@ namespace UnityEngine
     public class MeshFilter : Component
     {
         public Mesh mesh { get; set; }
-        public Mesh sharedMesh { get => mesh; set => mesh = value; }
     }
 }

@@ -8,9 +8,7 @@ namespace UnityEngine
     {
         readonly byte[] data;
         public TextAsset(byte[] data) { this.data = data; }
-        public byte[] bytes => data;
         public string text => Encoding.UTF8.GetString(data).TrimStart('\uFEFF');
-        public override string ToString() => text;
     }
 
     public static class Resources

@@ -1,4 +1,4 @@
-// Stand-in for the engine's scene loading: records and logs the scene, then tells the behaviours a level was loaded.
+// Stand-in for the engine's scene loading: records and logs a loaded scene, then tells the behaviours a level was loaded; an unloaded scene is only logged.
 using UnityEngine;
 
 namespace UnityEngine
@@ -6,8 +6,6 @@ namespace UnityEngine
     public class AsyncOperation : YieldInstruction
     {
         public bool isDone => true;
-        public float progress => 1f;
-        public bool allowSceneActivation { get; set; } = true;
     }
 }
 
@@ -35,7 +33,6 @@ namespace UnityEngine.SceneManagement
         public static bool UnloadScene(string sceneName)
         {
             Debug.Log("Unload scene " + sceneName);
-            EngineHost.LoadedScenes.Add(sceneName);
             return true;
         }
     }
