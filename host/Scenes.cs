@@ -56,7 +56,6 @@ public static class Scenes
         GameObject g = Obj("MainCamera");
         g.tag = "MainCamera";
         Camera cam = g.AddComponent<Camera>();
-        cam.orthographic = true;
         cam.orthographicSize = Screen.height / 2f;
         g.transform.position = new Vector3(Screen.width / 2f, Screen.height / 2f, -10);
         g.AddComponent<tk2dCamera>();

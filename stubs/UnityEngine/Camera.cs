@@ -5,7 +5,6 @@ namespace UnityEngine
 {
     public class Camera : Behaviour
     {
-        public bool orthographic { get; set; } = true;
         public float orthographicSize { get; set; } = 5f;
         public float nearClipPlane { get; set; } = 0.3f;
 
@@ -53,9 +52,6 @@ namespace UnityEngine
     public struct RaycastHit
     {
         public Vector3 point { get; set; }
-        public float distance { get; set; }
-        public Collider collider { get; set; }
-        public Transform transform => collider?.transform;
     }
 
     public class Collider : Component
@@ -88,7 +84,7 @@ namespace UnityEngine
                 || !Slab(ray.origin.z, ray.direction.z, c.z, half.z, ref enter, ref exit))
                 return false;
             if (enter > exit || enter < 0 || enter > maxDistance) return false;
-            hitInfo = new RaycastHit { point = ray.GetPoint(enter), distance = enter, collider = this };
+            hitInfo = new RaycastHit { point = ray.GetPoint(enter) };
             return true;
         }
 
