@@ -8,16 +8,14 @@ namespace UnityEngine
 
     public class Material : Object
     {
-        public Material(Shader shader) { this.shader = shader; }
+        public Material(Shader shader) { }
         public Material(Material source)
         {
             name = source.name;
-            shader = source.shader;
             mainTexture = source.mainTexture;
             color = source.color;
         }
 
-        public Shader shader { get; set; }
         public Texture mainTexture { get; set; }
         public Color color { get; set; } = Color.white;
     }

@@ -33,7 +33,6 @@ namespace UnityEngine
         public void Rotate(Vector3 eulers) => localEulerAngles = localEuler + eulers;
 
         public Transform parent { get => parentT; set => SetParent(value, true); }
-        public void SetParent(Transform p) => SetParent(p, true);
         public void SetParent(Transform p, bool worldPositionStays)
         {
             for (Transform a = p; a != null; a = a.parentT)
@@ -86,7 +85,6 @@ namespace UnityEngine
     public sealed class RectTransform : Transform
     {
         public Vector2 sizeDelta { get; set; } = new Vector2(100, 100);
-        public Vector2 anchoredPosition { get => localPosition; set => localPosition = new Vector3(value.x, value.y, localPosition.z); }
 
         internal override void CopyValues(Transform from)
         {
