@@ -106,7 +106,11 @@ public class StoreServer
                 if (path.StartsWith(folder + Path.DirectorySeparatorChar) && File.Exists(path)) body = File.ReadAllBytes(path);
             }
             context.Response.StatusCode = body == null ? 404 : 200;
-            if (body != null) context.Response.OutputStream.Write(body, 0, body.Length);
+            if (body != null)
+            {
+                context.Response.ContentLength64 = body.Length;
+                context.Response.OutputStream.Write(body, 0, body.Length);
+            }
             context.Response.Close();
         }
         catch (Exception) { context.Response.Abort(); }
