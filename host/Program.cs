@@ -43,13 +43,7 @@ public static class Program
         StoreServer server = null;
         if (opt.TryGetValue("store", out string store))
         {
-            TcpListener free = new TcpListener(IPAddress.Loopback, 0);
-            free.Start();
-            int port = ((IPEndPoint)free.LocalEndpoint).Port;
-            free.Stop();
-            server = new StoreServer(port, Path.GetFullPath(store));
-            server.Start();
-            Environment.SetEnvironmentVariable("UNITY_WWW_BASE", "http://127.0.0.1:" + port);
+            server = StartStore(store);
             if (opt.TryGetValue("account", out string account))
                 server.AddAccount(account.Substring(0, account.IndexOf(':')), account.Substring(account.IndexOf(':') + 1));
         }
@@ -62,15 +56,8 @@ public static class Program
 
         if (opt.TryGetValue("edition", out string edition))
         {
-            // Stands for the versions scene: the edition is stored before the home screen opens.
             GameState.Instance.ActiveUserLanguaje = edition;
-            if (screen == "home")
-            {
-                DBManager db = new DBManager();
-                IEnumerator create = db.CreateDatabase();
-                while (create.MoveNext()) { }
-                db.updateLanguaje();
-            }
+            if (screen == "home") StoreEdition(edition);
         }
         if (opt.TryGetValue("level", out string level)) GameState.Instance.ActiveUserAge = int.Parse(level);
         if (opt.TryGetValue("json", out string json))
@@ -108,6 +95,37 @@ public static class Program
         }
         server?.Stop();
         return 0;
+    }
+
+    // The tables made for the edition, as the versions scene finds them.
+    public static DBManager NewDatabase(string edition)
+    {
+        GameState.Instance.ActiveUserLanguaje = edition;
+        DBManager db = new DBManager();
+        IEnumerator create = db.CreateDatabase();
+        while (create.MoveNext()) { }
+        return db;
+    }
+
+    // Stands for the versions scene: the edition is stored before the home screen opens.
+    public static DBManager StoreEdition(string edition)
+    {
+        DBManager db = NewDatabase(edition);
+        db.updateLanguaje();
+        return db;
+    }
+
+    // The store/bucket/catalog stand-in on a free port of 127.0.0.1, with the code's https addresses sent to it.
+    public static StoreServer StartStore(string folder)
+    {
+        TcpListener free = new TcpListener(IPAddress.Loopback, 0);
+        free.Start();
+        int port = ((IPEndPoint)free.LocalEndpoint).Port;
+        free.Stop();
+        StoreServer server = new StoreServer(port, folder);
+        server.Start();
+        Environment.SetEnvironmentVariable("UNITY_WWW_BASE", "http://127.0.0.1:" + port);
+        return server;
     }
 
     static void Do(string line, MonoBehaviour main)

@@ -42,6 +42,15 @@ public static class Scenes
         return r;
     }
 
+    // The play/pause button (showing play) and the position slider, under an "audioTool" object.
+    static (GameObject, Image, Slider, Sprite, Sprite) AudioTool(GameObject parent, string slider)
+    {
+        GameObject tool = Obj("audioTool", parent);
+        Image play = Add<Image>("batonPlay", tool);
+        play.sprite = Spr("btn_play");
+        return (tool, play, Add<Slider>(slider, tool), play.sprite, Spr("btn_pause"));
+    }
+
     static tk2dSprite Sprite2d(string name, GameObject parent, Color color)
     {
         tk2dSprite s = Add<tk2dSprite>(name, parent);
@@ -161,12 +170,7 @@ public static class Scenes
         s.tituloCancion = Add<Text>("tituloCancion", s.pestanyaEfecto);
         s.subTitulo = Add<Text>("subTitulo", s.pestanyaEfecto);
         s.fondoImagen = Add<RawImage>("fondoImagen", s.pestanyaEfecto);
-        s.audioTool = Obj("audioTool", s.pestanyaEfecto);
-        s.batonPlay = Add<Image>("batonPlay", s.audioTool);
-        s.slider = Add<Slider>("slider", s.audioTool);
-        s.btnPlay = Spr("btn_play");
-        s.btnPause = Spr("btn_pause");
-        s.batonPlay.sprite = s.btnPlay;
+        (s.audioTool, s.batonPlay, s.slider, s.btnPlay, s.btnPause) = AudioTool(s.pestanyaEfecto, "slider");
         s.pintarElement = Obj("pintarElement", root);
         GameObject tab = Obj("pestanya", Obj("pestanyas", s.pestanyaEfecto));
         PestanyaImagenPentagramaScript p = tab.AddComponent<PestanyaImagenPentagramaScript>();
@@ -192,14 +196,9 @@ public static class Scenes
         s.imgVideo = Add<RawImage>("imgVideo", s.pestanyaEfecto);
         s.miniatura = Add<Image>("miniatura", s.pestanyaEfecto);
         s.cartela = Add<Image>("cartela", s.pestanyaEfecto);
-        s.audioTool = Obj("audioTool", s.pestanyaEfecto);
-        s.batonPlay = Add<Image>("batonPlay", s.audioTool);
-        s.posicionSlider = Add<Slider>("posicionSlider", s.audioTool);
-        s.btnPlay = Spr("btn_play");
-        s.btnPause = Spr("btn_pause");
+        (s.audioTool, s.batonPlay, s.posicionSlider, s.btnPlay, s.btnPause) = AudioTool(s.pestanyaEfecto, "posicionSlider");
         s.indicadorS2 = Spr("indicador_s2");
         s.cartelaS2 = Spr("cartela_s2");
-        s.batonPlay.sprite = s.btnPlay;
         GameObject tab = Obj("pestanya", Obj("pestanyas", s.pestanyaEfecto));
         PestanyaVideoPentagramaScript p = tab.AddComponent<PestanyaVideoPentagramaScript>();
         p.pestanyaImg = tab.AddComponent<Image>();

@@ -9,11 +9,7 @@ public class DataTests
     static DBManager NewDatabase(string edition = "VAL")
     {
         TestSetup.FreshDataFolder();
-        GameState.Instance.ActiveUserLanguaje = edition;
-        DBManager db = new DBManager();
-        var create = db.CreateDatabase();
-        while (create.MoveNext()) { }
-        return db;
+        return Program.NewDatabase(edition);
     }
 
     [Fact]

@@ -21,9 +21,9 @@ public class DownloadsTests : IDisposable
         Directory.CreateDirectory(bucket);
         Directory.CreateDirectory(root + "/store/catalog.example/Andantino/VAL");
         File.WriteAllText(root + "/store/catalog.example/Andantino/VAL/Book1.json", "3");
-        server = TestSetup.StartStore(root + "/store");
+        server = Program.StartStore(root + "/store");
         data = TestSetup.FreshDataFolder();
-        TestSetup.StoreEdition("VAL");
+        Program.StoreEdition("VAL");
 
         AgeSelectorScript home = Scenes.Home();
         EngineHost.Step();

@@ -7,7 +7,7 @@ using Xunit;
 public class HomeTests
 {
     readonly string data = TestSetup.FreshDataFolder();
-    readonly DBManager db = TestSetup.StoreEdition("VAL");
+    readonly DBManager db = Program.StoreEdition("VAL");
     readonly string future = (DateTimeOffset.UtcNow.ToUnixTimeSeconds() + 3600).ToString();
 
     AgeSelectorScript Open()
