@@ -19,10 +19,10 @@ public class StoreTests : IDisposable
     public StoreTests()
     {
         Directory.CreateDirectory(root + "/store/catalog.example/Andantino/VAL");
-        server = TestSetup.StartStore(root + "/store");
+        server = Program.StartStore(root + "/store");
         customer = server.AddAccount("ana@example.org", "secret");
         data = TestSetup.FreshDataFolder();
-        db = TestSetup.StoreEdition("VAL");
+        db = Program.StoreEdition("VAL");
         isbns = IdentificadoresAppScript.getIsbns();
 
         home = Scenes.Home();
@@ -67,9 +67,9 @@ public class StoreTests : IDisposable
     public void PurchasesOfThisEditionAreSavedOnThisDeviceAndReleasedAtSignOut()
     {
         string device = SystemInfo.deviceUniqueIdentifier;
-        int first = server.AddOrderLine(customer, isbns[0], "Andantino 1", expiry, "a", "b", "c");
-        int second = server.AddOrderLine(customer, isbns[1], "Andantino 2", expiry, "a", "b", "c", device);
-        int english = server.AddOrderLine(customer, "9788491421849", "Andantino EN 1", expiry);
+        int first = server.AddOrderLine(customer, isbns[0], "Libro 1", expiry, "a", "b", "c");
+        int second = server.AddOrderLine(customer, isbns[1], "Libro 2", expiry, "a", "b", "c", device);
+        int english = server.AddOrderLine(customer, "9788491421849", "Libro EN 1", expiry);
 
         SignIn("ana@example.org", "secret");
         Assert.Equal(Utilities.getLocalizedMessage("siComprasUser"), home.textPanelState.text);
@@ -94,12 +94,12 @@ public class StoreTests : IDisposable
     [Fact]
     public void AnOrderLineOnFourOtherDevicesIsTooManyActivations()
     {
-        int line = server.AddOrderLine(customer, isbns[0], "Andantino 1", expiry, "a", "b", "c", "d");
+        int line = server.AddOrderLine(customer, isbns[0], "Libro 1", expiry, "a", "b", "c", "d");
         db.saveLibroComprado(isbns[0], expiry.ToString(), line.ToString());
 
         SignIn("ana@example.org", "secret");
         Assert.Contains("activaciones", home.textPanelState.text);
-        Assert.Contains("Andantino 1", home.textPanelState.text);
+        Assert.Contains("Libro 1", home.textPanelState.text);
         Assert.False(db.isPurchased(isbns[0]));
         Assert.Equal(4, server.Devices(line).Length);
     }
