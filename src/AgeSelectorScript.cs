@@ -77,7 +77,7 @@ public class AgeSelectorScript : MonoBehaviour {
 
                 if (GameState.Instance.HasInternet)
                 {
-                    StartCoroutine(metodo4(dBManager.getCurrentUser().email, dBManager.getCurrentUser().pass));
+                    StartCoroutine(metodo4(dBManager.getCurrentUser().email, dBManager.getCurrentUser().pass, true));
                 }
             }
             else
@@ -257,7 +257,7 @@ public class AgeSelectorScript : MonoBehaviour {
     }
 
     // Cuando se pulsa Iniciar Sesión en el panel de USUARIO
-    public IEnumerator metodo4(string userm4, string pass)
+    public IEnumerator metodo4(string userm4, string pass, bool hashed = false)
     {
         yield return 0;
         bool todoOk = false;
@@ -272,7 +272,7 @@ public class AgeSelectorScript : MonoBehaviour {
         byte[] bytes = Encoding.ASCII.GetBytes(salt + passwordString);
         MD5 md5 = System.Security.Cryptography.MD5.Create();
         byte[] hash = md5.ComputeHash(bytes);
-        string spassword = BitConverter.ToString(hash).Replace("-", "").ToLower();
+        string spassword = hashed ? pass : BitConverter.ToString(hash).Replace("-", "").ToLower();
 
         bytes = Encoding.ASCII.GetBytes(salt + userString + spassword);
         md5 = System.Security.Cryptography.MD5.Create();
@@ -420,7 +420,7 @@ public class AgeSelectorScript : MonoBehaviour {
             CurrentUser loginUser = new CurrentUser();
             loginUser.name = userString.Split('@')[0];
             loginUser.email = userString;
-            loginUser.pass = passwordString;
+            loginUser.pass = spassword;
             loginUser.version = GameState.Instance.ActiveUserLanguaje;
             dBManager.saveUser(loginUser);
             userTxt.text = loginUser.name;
@@ -441,9 +441,7 @@ public class AgeSelectorScript : MonoBehaviour {
                 //Check for existing cuaderno and version
                 string versionFire = "";
                 WWW www = new WWW("https://catalog.example/Andantino/" + GameState.Instance.ActiveUserLanguaje + "/Book" + i + ".json");
-                do
-                {
-                } while (!www.isDone);
+                yield return www;
 
                 DBManager updateManager = new DBManager();
                 if (www.error == null)

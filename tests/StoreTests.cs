@@ -61,6 +61,14 @@ public class StoreTests : IDisposable
         Assert.Equal("VAL", db.getCurrentUser().version);
         Assert.Equal("ana", home.userTxt.text);
         Assert.Empty(db.getProducts());
+
+        // Only the store's password hash is kept, and the next home screen signs in again with it.
+        Assert.NotEqual("secret", db.getCurrentUser().pass);
+        EngineHost.Reset();
+        AgeSelectorScript again = Scenes.Home();
+        EngineHost.Step();
+        TestSetup.Settle(() => !again.userPanelState.activeSelf);
+        Assert.Equal(Utilities.getLocalizedMessage("noCOmprasUsuario"), again.textPanelState.text);
     }
 
     [Fact]
