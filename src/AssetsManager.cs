@@ -26,7 +26,7 @@ public class AssetsManager : MonoBehaviour {
         {
             if (instance == null)
             {
-                new AssetsManager();
+                new GameObject("AssetsManager").AddComponent<AssetsManager>();
                 
             }
 

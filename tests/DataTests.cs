@@ -129,6 +129,7 @@ public class DataTests
     {
         string file = Path.GetTempFileName();
         AssetBundle got = null;
+        Assert.True(AssetsManager.Instance != null);
         var load = AssetsManager.Instance.loadAssetBundle(file, b => got = b);
         while (load.MoveNext()) { }
         Assert.NotNull(got);

@@ -1,4 +1,4 @@
-// Stand-in for the engine's Object base class: names, destroyed-as-null, Destroy and Instantiate.
+// Stand-in for the engine's Object base class: names, destroyed (or a component made with new) as null, Destroy and Instantiate.
 using System.Collections.Generic;
 
 namespace UnityEngine
@@ -10,7 +10,7 @@ namespace UnityEngine
 
         public virtual string name { get => objectName; set => objectName = value; }
 
-        static bool IsNull(Object o) => ReferenceEquals(o, null) || o.destroyed;
+        static bool IsNull(Object o) => ReferenceEquals(o, null) || o.destroyed || o is Component c && c.go == null;
 
         public static implicit operator bool(Object o) => !IsNull(o);
         public static bool operator ==(Object a, Object b)
