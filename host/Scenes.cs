@@ -320,11 +320,11 @@ public static class Scenes
         GameObject pad = Obj("TouchPad", root);
         MeshRenderer padRenderer = pad.AddComponent<MeshRenderer>();
         padRenderer.sharedMaterial = new Material(Shader.Find("Unlit/Texture"));
-        PaintTouchControl touch = pad.AddComponent<PaintTouchControl>();
-        touch.texture = Tex("touch_texture", Screen.width, Screen.height);
+        pad.AddComponent<PaintTouchControl>();
 
         GameObject sprite = Obj("PaintSprite", root);
         sprite.transform.position = new Vector3(Screen.width / 2f, Screen.height / 2f, 0);
+        sprite.transform.localScale = new Vector3(100, 100, 1);
         SpriteRenderer sr = sprite.AddComponent<SpriteRenderer>();
         sr.sprite = Sprite.Create(Tex("paint_sprite", 256, 256), new Rect(0, 0, 256, 256), new Vector2(0.5f, 0.5f));
         sr.sprite.name = "paint_sprite";

@@ -906,10 +906,13 @@ public class CPKPicture : MonoBehaviour
 			Transform cpo = gameObject.transform.Find("Border");
 			if (cpo != null) {border = cpo.gameObject;}
         }
-        border.GetComponent<MeshRenderer>().sharedMaterial.color = borderColor;
-        // The border quad is scaled 1 + borderSize times the picture. A value of 0.2 gives a
-        // border quad 1.2 times as large.
-        border.transform.localScale = new Vector3(1.0f + borderSize, 1.0f + borderSize, 0.001f);
+        if (border != null)
+        {
+            border.GetComponent<MeshRenderer>().sharedMaterial.color = borderColor;
+            // The border quad is scaled 1 + borderSize times the picture. A value of 0.2 gives a
+            // border quad 1.2 times as large.
+            border.transform.localScale = new Vector3(1.0f + borderSize, 1.0f + borderSize, 0.001f);
+        }
 
         if (!Application.isPlaying)
         {

@@ -11,6 +11,9 @@ public class NewPaintToolScript : MonoBehaviour
     private void Update(){
         if(Input.GetMouseButton(0)){
             hitInfo = Physics2D.Raycast(Camera.main.ScreenToWorldPoint(Input.mousePosition),Vector2.zero);
+            // The pressed point in the sprite's texture pixels.
+            Sprite sprite = GetComponent<SpriteRenderer>().sprite;
+            opos = (Vector2)(transform.InverseTransformPoint(Camera.main.ScreenToWorldPoint(Input.mousePosition)) * sprite.pixelsPerUnit) + sprite.pivot;
             // Runs before the hit test, so while the button is held the texture is rebuilt every
             // frame, and twice on frames that hit a collider.
             UpdateTexture();
@@ -27,15 +30,15 @@ public class NewPaintToolScript : MonoBehaviour
 
     /// <summary>
     /// Builds a new texture of the same size with a disc of InitialColor, radius 'radius', centred
-    /// at pixel (100, 100); the source must be readable.
+    /// at the pressed pixel; the source must be readable.
     /// </summary>
     public Texture2D CopyTexture2D(Texture2D copiedTexture2D)
     {
         Texture2D texture = new Texture2D(copiedTexture2D.width, copiedTexture2D.height);
         texture.filterMode = FilterMode.Bilinear;
         texture.wrapMode = TextureWrapMode.Clamp;
-        float x = 100;
-        float y = 100;
+        float x = opos.x;
+        float y = opos.y;
         for (var x1 = 0; x1 < texture.width; x1++)
         {
             for (var y1 = 0; y1 < texture.height; y1++)

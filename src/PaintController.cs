@@ -36,7 +36,7 @@ public class PaintController : MonoBehaviour {
     {
 
         disableAllBrushes();
-        WaxBrush.gameObject.SetActive(false);
+        WaxBrush.gameObject.SetActive(true);
     }
 
     private void enableEraserBrush()

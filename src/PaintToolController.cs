@@ -77,6 +77,7 @@ public class PaintToolController : MonoBehaviour
         //Solo con un toque
         if (Input.touchCount < 1)
         {
+            hasPrevious = false;
             return;
         }
 
@@ -112,8 +113,8 @@ public class PaintToolController : MonoBehaviour
             Vector3 vecPoint = TouchedPoints[TouchedPoints.Count - 1]; //punto
             Vector3 lastVecPoint = TouchedPoints[TouchedPoints.Count - 2]; //punto
 
-            // t starts at 0.05 and steps by 0.1, so the 20 samples run 0.05, 0.15 … 1.95;
-            // Vector3.Lerp clamps t to 1, so samples 11 to 20 all land on the newest point.
+            // t starts at 0.05 and steps by 0.05, so the 20 samples run 0.05, 0.10 … 1.0 along
+            // the segment.
             float t = 0.05f;
             for (int i = 0; i < 20; i++)
             {
@@ -121,7 +122,7 @@ public class PaintToolController : MonoBehaviour
                 Object newBrush = Instantiate(Brush, new Vector3(lerpedVector.x, lerpedVector.y, -1f),
                     Quaternion.identity);
                 ((Transform)newBrush).gameObject.SetActive(true);
-                t += 0.1f;
+                t += 0.05f;
             }
         }
 
@@ -139,15 +140,13 @@ public class PaintToolController : MonoBehaviour
         if (TouchedPoints.Count <= 1)
         {
             Vector3 vecPoint = TouchedPoints[TouchedPoints.Count - 1]; //punto
-            // SetPixel takes (x, y), but y is passed first, so the touch point is written
-            // transposed.
-            myTexture.SetPixel((int)vecPoint.y, (int)vecPoint.x, paintColor);
-            myTexture.SetPixel((int)vecPoint.y - 1, (int)vecPoint.x - 1, paintColor);
-            myTexture.SetPixel((int)vecPoint.y + 1, (int)vecPoint.x + 1, paintColor);
-            myTexture.SetPixel((int)vecPoint.y, (int)vecPoint.x + 1, paintColor);
-            myTexture.SetPixel((int)vecPoint.y + 1, (int)vecPoint.x, paintColor);
-            myTexture.SetPixel((int)vecPoint.y - 1, (int)vecPoint.x, paintColor);
-            myTexture.SetPixel((int)vecPoint.y, (int)vecPoint.x - 1, paintColor);
+            myTexture.SetPixel((int)vecPoint.x, (int)vecPoint.y, paintColor);
+            myTexture.SetPixel((int)vecPoint.x - 1, (int)vecPoint.y - 1, paintColor);
+            myTexture.SetPixel((int)vecPoint.x + 1, (int)vecPoint.y + 1, paintColor);
+            myTexture.SetPixel((int)vecPoint.x + 1, (int)vecPoint.y, paintColor);
+            myTexture.SetPixel((int)vecPoint.x, (int)vecPoint.y + 1, paintColor);
+            myTexture.SetPixel((int)vecPoint.x, (int)vecPoint.y - 1, paintColor);
+            myTexture.SetPixel((int)vecPoint.x - 1, (int)vecPoint.y, paintColor);
             myTexture.Apply();
         }
         else
@@ -160,11 +159,11 @@ public class PaintToolController : MonoBehaviour
             for (int i = 0; i < 20; i++)
             {
                 Vector3 lerpedVector = Vector3.Lerp(lastVecPoint, vecPoint, t);
-                myTexture.SetPixel((int)lerpedVector.y, (int)lerpedVector.x, paintColor);
+                myTexture.SetPixel((int)lerpedVector.x, (int)lerpedVector.y, paintColor);
                 // Apply uploads the whole texture on each of the 20 samples, so a single segment
                 // costs 20 GPU uploads.
                 myTexture.Apply();
-                t += 0.1f;
+                t += 0.05f;
             }
         }
 
@@ -194,7 +193,7 @@ public class PaintToolController : MonoBehaviour
         myTexture.ReadPixels(new Rect(0, 0, texWidth, texHeight), 0, 0, true);
         myTexture.Apply();
         RenderTexture.active = null;
-        tmp.Release();
+        RenderTexture.ReleaseTemporary(tmp);
 
         yield return 0;
     }
@@ -222,14 +221,13 @@ public class PaintToolController : MonoBehaviour
         //For very small pixels the point is invisible
         if (brushSize < 3)
         {
-            // This branch ignores the centre and always paints at the texture origin, u in [0,
-            // brushSize) and v in [0, brushSize].
+            // This branch paints from the centre, u in [0, brushSize) and v in [0, brushSize].
             for (int u = 0; u < brushSize; u++)
             {
                 for (int v = 0; v <= brushSize; v++)
                 {
-                    int posX = u;
-                    int posY = v;
+                    int posX = centerX + u;
+                    int posY = centerY + v;
                     //Check for boundaries
                     if (posX >= 0 && posX < texWidth && posY >= 0 && posY < texHeight)
                     {
@@ -241,7 +239,10 @@ public class PaintToolController : MonoBehaviour
         else
         {
             // The square spans radius*2+1 cells, which for an even brushSize is one more than
-            // brushSize; the idx breaks stop at brushSize so fill indexes stay in range.
+            // brushSize; the idx breaks stop at brushSize so fill indexes stay in range. The mask
+            // is a full square of brushColor.
+            fill.Clear();
+            for (int k = 0; k < brushSize * brushSize; k++) { fill.Add(brushColor); }
             for (int i = centerX - radius; i <= centerX + radius; i++)
             {
                 idxY = 0;
@@ -251,7 +252,7 @@ public class PaintToolController : MonoBehaviour
                     if (i >= 0 && i < texWidth && j >= 0 && j < texHeight)
                     {
                         // fill is read as a brushSize × brushSize mask indexed [idxY * brushSize +
-                        // idxX] and must hold at least brushSize² entries, or this throws.
+                        // idxX].
                         if (brushColor.Equals(fill[idxY * brushSize + idxX]))
                         {
                             // Painting with the background colour writes that colour with alpha 0,
@@ -345,8 +346,8 @@ public class PaintToolController : MonoBehaviour
         texColor.SetPixels32(colors32Draw);
         texColor.Apply();
 
-        // The next call draws from this point; hasPrevious is set here and never cleared, so later
-        // strokes join up with earlier ones.
+        // The next call draws from this point; Update clears hasPrevious when no finger is down, so
+        // a new stroke does not join the last one.
         hasPrevious = true;
         previousPoint = point;
     }

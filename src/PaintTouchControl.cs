@@ -18,13 +18,16 @@ public class PaintTouchControl : MonoBehaviour {
     Vector2 leftFingerLastPos = Vector2.zero;
     Vector2 leftFingerMovedBy = Vector2.zero;
 
-    public int resWidth = Screen.width;
-    public int resHeight = Screen.height;
+    public int resWidth;
+    public int resHeight;
  
     void Start()
     {
+        resWidth = Screen.width;
+        resHeight = Screen.height;
         Texture2D tex = new Texture2D(resWidth, resHeight);
         GetComponent<Renderer>().material.mainTexture = tex;
+        texture = tex;
         for (int y = 0; y < tex.height; ++y)
          {
              for (int x = 0; x < tex.width; ++x)

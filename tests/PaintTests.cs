@@ -77,6 +77,12 @@ public class PaintTests
         pic.brushColor = pic.backgroundColor;
         Stroke(At(pic, 4, 10), At(pic, 20, 10));
         Assert.Equal(Color.white, pic.texture.GetPixel(12, 10));
+
+        // The border is optional.
+        UnityEngine.Object.Destroy(pic.transform.Find("Border").gameObject);
+        pic.brushColor = Color.red;
+        Stroke(At(pic, 12, 20));
+        Assert.Equal(Color.red, pic.texture.GetPixel(12, 20));
     }
 
     [Fact]
@@ -134,11 +140,11 @@ public class PaintTests
         Assert.Equal(Color.white, pattern.GetPixel(3, 1));
         Assert.Equal(Color.red, pattern.GetPixel(1, 3));
 
-        Input.SetTouches(new Touch { position = new Vector2(5, 7), phase = TouchPhase.Began });
+        Input.SetTouches(new Touch { position = new Vector2(7, 5), phase = TouchPhase.Began });
         EngineHost.Step();
-        Input.SetTouches(new Touch { position = new Vector2(5 + Screen.width / 10f, 7), phase = TouchPhase.Moved });
+        Input.SetTouches(new Touch { position = new Vector2(7 + Screen.width / 10f, 5), phase = TouchPhase.Moved });
         EngineHost.Step();
-        Assert.Equal(Color.red, touch.texture.GetPixel(5, 7));
+        Assert.Equal(Color.red, pattern.GetPixel(7, 5));
         Assert.Equal(0.1f, touch.slideMagnitudeX, 3);
     }
 
@@ -148,14 +154,16 @@ public class PaintTests
         SpriteRenderer sprite = Touch().transform.Find("PaintSprite").GetComponent<SpriteRenderer>();
         Assert.NotEqual(Color.blue, sprite.sprite.texture.GetPixel(100, 100));
 
-        Input.SetMouse(new Vector2(10, 10), true);
+        // The sprite's pixels are screen pixels, centred on the screen: (500, 400) is pixel (116, 144).
+        Input.SetMouse(new Vector2(500, 400), true);
         EngineHost.Step();
         Texture2D tex = sprite.sprite.texture;
-        Assert.Equal(Color.blue, tex.GetPixel(100, 119));
-        Assert.NotEqual(Color.blue, tex.GetPixel(100, 121));
+        Assert.Equal(Color.blue, tex.GetPixel(116, 163));
+        Assert.NotEqual(Color.blue, tex.GetPixel(116, 165));
+        Assert.NotEqual(Color.blue, tex.GetPixel(100, 100));
         Assert.Equal("paint_sprite", sprite.sprite.name);
 
-        Input.SetMouse(new Vector2(10, 10), false);
+        Input.SetMouse(new Vector2(500, 400), false);
         EngineHost.Step();
         Assert.Same(tex, sprite.sprite.texture);
     }

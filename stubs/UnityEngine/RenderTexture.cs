@@ -12,7 +12,7 @@ namespace UnityEngine
             return new RenderTexture { width = width, height = height };
         }
 
-        public void Release()
+        public static void ReleaseTemporary(RenderTexture temp)
         {
         }
     }

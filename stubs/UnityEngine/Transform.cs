@@ -30,6 +30,8 @@ namespace UnityEngine
             set => localEuler = Normalize(parentT == null ? value : value - parentT.eulerAngles);
         }
 
+        public Vector3 InverseTransformPoint(Vector3 p) => Divide(p - position, lossyScale);
+
         public void Rotate(Vector3 eulers) => localEulerAngles = localEuler + eulers;
 
         public Transform parent { get => parentT; set => SetParent(value, true); }
