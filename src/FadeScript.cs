@@ -56,6 +56,7 @@ public class FadeScript : MonoBehaviour
     {
         fadeDir = direction;
         canFade = true;
+        gameObject.GetComponent<BoxCollider>().enabled = true;
 
 
     }
@@ -100,11 +101,13 @@ public class FadeScript : MonoBehaviour
 
 
     /// <summary>
-    /// This overload never sets moving, so repeat calls are not blocked.
+    /// Like goToScene, the moving flag ignores repeat calls until OnLevelWasLoaded clears it.
     /// </summary>
     public IEnumerator goToScene(string sceneName, AudioSource sonido)
     {
         if (moving) yield break;
+
+        moving = true;
 
         alpha = 0.0f;
         beginFade(1);

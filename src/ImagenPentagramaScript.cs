@@ -110,13 +110,13 @@ public class ImagenPentagramaScript : MonoBehaviour
             pestanyas.Add(prefab);
         }
 
-        if (pestanyas.Count < 2)
+        if (pestanyas.Count == 1)
         {
             pestanyas[0].gameObject.SetActive(false);
 
             StartCoroutine(loadSong(pestanyas[0].urlVideo));
         }
-        else
+        else if (pestanyas.Count > 1)
         {
             pestanyas[0].loadThisSong();
         }
@@ -143,8 +143,8 @@ public class ImagenPentagramaScript : MonoBehaviour
 
         Debug.Log("URL_ " + url);
 
-        // Every "ogg" in the URL is replaced with "mp3", including any inside folder names.
-        url = url.Replace("ogg", "mp3");
+        // An "ogg" at the end of the URL is replaced with "mp3"; folder names keep theirs.
+        url = System.Text.RegularExpressions.Regex.Replace(url, "ogg$", "mp3");
 
         WWW www = new WWW(url);
         yield return www;

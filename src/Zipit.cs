@@ -80,10 +80,13 @@ public class Zipit : MonoBehaviour
         // and "C:\data\a.txt" becomes the entry "a.txt".
         int folderOffset = folderName.Length + (folderName.EndsWith("\\") ? 0 : 1);
 
-        CompressFolder(folderName, zipStream, folderOffset);
-
-        zipStream.IsStreamOwner = true;
-        zipStream.Close();
+        try {
+            CompressFolder(folderName, zipStream, folderOffset);
+        }
+        finally {
+            zipStream.IsStreamOwner = true;
+            zipStream.Close();
+        }
     }
 
     /// <summary>
