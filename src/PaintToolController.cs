@@ -239,10 +239,7 @@ public class PaintToolController : MonoBehaviour
         else
         {
             // The square spans radius*2+1 cells, which for an even brushSize is one more than
-            // brushSize; the idx breaks stop at brushSize so fill indexes stay in range. The mask
-            // is a full square of brushColor.
-            fill.Clear();
-            for (int k = 0; k < brushSize * brushSize; k++) { fill.Add(brushColor); }
+            // brushSize; the idx breaks stop at brushSize so fill indexes stay in range.
             for (int i = centerX - radius; i <= centerX + radius; i++)
             {
                 idxY = 0;
@@ -283,6 +280,10 @@ public class PaintToolController : MonoBehaviour
 
         point = new Vector2(x, y);
         Debug.Log("Punto dibujando: " + x + ", " + y);
+        // The mask DrawPoint reads: a full brushSize × brushSize square of brushColor, built once
+        // for all the stamps of this call.
+        fill.Clear();
+        for (int k = 0; k < brushSize * brushSize; k++) { fill.Add(brushColor); }
         // Joins the previous and current point with a Bresenham line so fast strokes leave no
         // gaps.
         if (hasPrevious)
