@@ -10,10 +10,11 @@ public class NewPaintToolScript : MonoBehaviour
 
     private void Update(){
         if(Input.GetMouseButton(0)){
-            hitInfo = Physics2D.Raycast(Camera.main.ScreenToWorldPoint(Input.mousePosition),Vector2.zero);
+            Vector3 worldPoint = Camera.main.ScreenToWorldPoint(Input.mousePosition);
+            hitInfo = Physics2D.Raycast(worldPoint,Vector2.zero);
             // The pressed point in the sprite's texture pixels.
             Sprite sprite = GetComponent<SpriteRenderer>().sprite;
-            opos = (Vector2)(transform.InverseTransformPoint(Camera.main.ScreenToWorldPoint(Input.mousePosition)) * sprite.pixelsPerUnit) + sprite.pivot;
+            opos = (Vector2)(transform.InverseTransformPoint(worldPoint) * sprite.pixelsPerUnit) + sprite.pivot;
             // Runs before the hit test, so while the button is held the texture is rebuilt every
             // frame, and twice on frames that hit a collider.
             UpdateTexture();
