@@ -77,7 +77,7 @@ public class AgeSelectorScript : MonoBehaviour {
 
                 if (GameState.Instance.HasInternet)
                 {
-                    StartCoroutine(metodo4(dBManager.getCurrentUser().email, dBManager.getCurrentUser().pass, true));
+                    StartCoroutine(openSession(dBManager.getCurrentUser().email, dBManager.getCurrentUser().pass, true));
                 }
             }
             else
@@ -257,7 +257,7 @@ public class AgeSelectorScript : MonoBehaviour {
     }
 
     // Cuando se pulsa Iniciar Sesión en el panel de USUARIO
-    public IEnumerator metodo4(string userm4, string pass, bool hashed = false)
+    public IEnumerator openSession(string userString, string pass, bool hashed = false)
     {
         yield return 0;
         bool todoOk = false;
@@ -266,10 +266,7 @@ public class AgeSelectorScript : MonoBehaviour {
         spinnerPanelState.SetActive(true);
         iTween.RotateBy(spinnerPanelState, iTween.Hash("z", -180f, "time", 300f, "easetype", "linear", "looptype", iTween.LoopType.loop));
 
-        string passwordString = pass;
-        string userString = userm4;
-
-        byte[] bytes = Encoding.ASCII.GetBytes(salt + passwordString);
+        byte[] bytes = Encoding.ASCII.GetBytes(salt + pass);
         MD5 md5 = System.Security.Cryptography.MD5.Create();
         byte[] hash = md5.ComputeHash(bytes);
         string spassword = hashed ? pass : BitConverter.ToString(hash).Replace("-", "").ToLower();
@@ -471,7 +468,7 @@ public class AgeSelectorScript : MonoBehaviour {
     // Cuando se pulsa INICIAR SESION en el panel USUARIO
     public void login()
     {
-        StartCoroutine(metodo4(mail.text, password.text));
+        StartCoroutine(openSession(mail.text, password.text));
     }
 
     public void salir()
