@@ -34,14 +34,11 @@ public class DBManager : MonoBehaviour
 
         }
 
-        string path = tempPath;
-
-
         // Create is passed too, so if the copy failed an empty database is made and CreateDatabase
         // has to build every table.
-        _connection = new SQLiteConnection(path, SQLiteOpenFlags.ReadWrite | SQLiteOpenFlags.Create, false);
+        _connection = new SQLiteConnection(tempPath, SQLiteOpenFlags.ReadWrite | SQLiteOpenFlags.Create, false);
 
-        UnityEngine.Debug.Log("Final PATH: " + path);
+        UnityEngine.Debug.Log("Final PATH: " + tempPath);
     }
 
     private static String GetDatabaseName()
@@ -60,7 +57,7 @@ public class DBManager : MonoBehaviour
         "cuaderno TEXT, " +
         "version INTEGER);";
 
-        string queryCreateCurrentVersion = "CREATE TABLE IF NOT EXISTS " +
+        string queryCreateCurrentUser = "CREATE TABLE IF NOT EXISTS " +
        "CurrentUser (" +
         "name TEXT, " +
         "version TEXT, " +
@@ -106,9 +103,9 @@ public class DBManager : MonoBehaviour
 
         Log = Log + "\nTable created: queryCreateCuadernoDescargado.";
 
-        _connection.Execute(queryCreateCurrentVersion);
+        _connection.Execute(queryCreateCurrentUser);
 
-        Log = Log + "\nTable created: queryCreateCurrentVersion.";
+        Log = Log + "\nTable created: queryCreateCurrentUser.";
 
         _connection.Execute(queryCreateActiveUser);
 
@@ -121,7 +118,7 @@ public class DBManager : MonoBehaviour
 
         _connection.Execute(queryCreateLanguaje);
 
-        Log = Log + "\nTable created: queryCreateUsers.";
+        Log = Log + "\nTable created: queryCreateLanguaje.";
 
         _connection.Execute(queryCreateMarcadores);
 
@@ -250,16 +247,16 @@ public class DBManager : MonoBehaviour
                 _connection.Execute(queryInsert);
             }
 
-            string queryInsert2 = "INSERT INTO ActiveUser (name,identifier,cara) VALUES ('Player 1',0,1);";
-            _connection.Execute(queryInsert2);
+            string queryInsertActiveUser = "INSERT INTO ActiveUser (name,identifier,cara) VALUES ('Player 1',0,1);";
+            _connection.Execute(queryInsertActiveUser);
         }
 
         if (_connection.Query<ActiveUser>("SELECT * FROM Languaje").Count == 0)
         {
-            string queryInsert3 = "INSERT INTO Languaje (name) VALUES";
+            string queryInsertLanguaje = "INSERT INTO Languaje (name) VALUES";
        
-            queryInsert3 += " ('undefined');";
-            _connection.Execute(queryInsert3);
+            queryInsertLanguaje += " ('undefined');";
+            _connection.Execute(queryInsertLanguaje);
         }
 
 
@@ -274,9 +271,9 @@ public class DBManager : MonoBehaviour
 
         string queryLang = "SELECT * FROM Languaje;";
         string lang = "undefined";
-        var consulta2 = _connection.Query<LanguajeDatabase>(queryLang);
+        var consulta = _connection.Query<LanguajeDatabase>(queryLang);
 
-        foreach (LanguajeDatabase l in consulta2)
+        foreach (LanguajeDatabase l in consulta)
         {
             lang = l.name;
             Debug.Log("langauje_" + lang);
@@ -316,8 +313,6 @@ public class DBManager : MonoBehaviour
     /// </summary>
     public ActiveUser GetActiveUserFromBD()
     {
-        String tempDB = GetDatabaseName();
-
         //Select query
         String queryUsuario = "SELECT * FROM ActiveUser;";
 
@@ -412,23 +407,23 @@ public class DBManager : MonoBehaviour
         if (_connection.Query<CuadernoDescargado>(select, cuaderno).Count > 0)
         {
             List<CuadernoDescargado> cuad = _connection.Query<CuadernoDescargado>(select, cuaderno);
-            bool tofile = true;
+            bool shouldUpdate = true;
             foreach (CuadernoDescargado c in cuad)
             {
                 if (c.version >= version)
                 {
 
-                    tofile = false;
+                    shouldUpdate = false;
 
                 }
                 else
                 {
 
-                    tofile = true;
+                    shouldUpdate = true;
                 }
             }
 
-            return tofile;
+            return shouldUpdate;
 
         }
         else
@@ -490,8 +485,7 @@ public class DBManager : MonoBehaviour
     {
 
 
-        string resultSelect;
-        resultSelect = "SELECT * FROM Marcadores where usuario = "
+        string resultSelect = "SELECT * FROM Marcadores where usuario = "
             + GameState.Instance.ActiveUserID.ToString() + " and cuaderno = ?"
              + " and ficha = ? and level = " + GameState.Instance.ActiveUserAge + " and unit = "
              + GameState.Instance.ActiveUserLesson + " and idioma = ?;";
@@ -519,8 +513,7 @@ public class DBManager : MonoBehaviour
     /// </summary>
     public void deleteREcordsUser()
     {
-        string resultSelect;
-        resultSelect = "DELETE FROM Marcadores where usuario = "
+        string resultSelect = "DELETE FROM Marcadores where usuario = "
             + GameState.Instance.ActiveUserID.ToString()
             + " and level = " + GameState.Instance.ActiveUserAge
             + " and unit = " + GameState.Instance.ActiveUserLesson
@@ -537,8 +530,7 @@ public class DBManager : MonoBehaviour
     public bool SaveRecordScore(RecordScore rec)
     {
         bool res = false;
-        string resultSelect;
-        resultSelect = "SELECT * FROM Marcadores where usuario = "
+        string resultSelect = "SELECT * FROM Marcadores where usuario = "
             + GameState.Instance.ActiveUserID.ToString() + " and cuaderno = ?"
              + " and ficha = ? and level = " + rec.Level + " and unit = "
              + GameState.Instance.ActiveUserLesson + " and idioma = ?;";
@@ -556,7 +548,7 @@ public class DBManager : MonoBehaviour
 
             if (stars < rec.Stars)
             {
-                string queryInsert; queryInsert = "UPDATE Marcadores set puntuacion =" + rec.Stars +
+                string queryInsert = "UPDATE Marcadores set puntuacion =" + rec.Stars +
                 " where usuario = " + GameState.Instance.ActiveUserID.ToString() + " and cuaderno =?"
                 + " and ficha=? and level =" + rec.Level +
                  " and unit = " + GameState.Instance.ActiveUserLesson
