@@ -29,7 +29,7 @@ public class ImagenPentagramaScript : MonoBehaviour
     /// <summary>
     /// The key of the first picture; loadData and revButton both expect a "0" entry in "fondos".
     /// </summary>
-    private string preKeu = "0";
+    private string preKey = "0";
     private bool showProgress = true;
 
     // Use this for initialization
@@ -65,7 +65,7 @@ public class ImagenPentagramaScript : MonoBehaviour
         }
 
         // Image keys are start times in seconds, and "0" is the picture shown from the start.
-        if (File.Exists(imagenes["0"].ToString()))
+        if (File.Exists(imagenes["0"]))
         {
             Texture2D txtFondo = null;
 
@@ -100,8 +100,7 @@ public class ImagenPentagramaScript : MonoBehaviour
             String url = "file:///" + Application.persistentDataPath + "/" + GameState.Instance.ActiveUserAge + "_" + GameState.Instance.ActiveUserLanguaje + "/" + ((IDictionary)gameData["pistas"])[key];
             url = url.Replace(" ", "%20");           
 
-            PestanyaImagenPentagramaScript prefab = null;
-            prefab = GameObject.Instantiate(pestanyaPrefab.gameObject).GetComponent<PestanyaImagenPentagramaScript>();
+            PestanyaImagenPentagramaScript prefab = GameObject.Instantiate(pestanyaPrefab).GetComponent<PestanyaImagenPentagramaScript>();
             prefab.transform.SetParent(pestanyaPrefab.transform.parent, false);
             prefab.gameObject.SetActive(true);
 
@@ -244,7 +243,7 @@ public class ImagenPentagramaScript : MonoBehaviour
                 {
                     // Writes the playback fraction from 0 to 1, but not while the user is dragging
                     // the slider.
-                    slider.value = ((float)((audio.time * 100.0f) / audio.clip.length)) / 100f;
+                    slider.value = ((audio.time * 100.0f) / audio.clip.length) / 100f;
                 }
 
                 // Relies on the dictionary returning keys in insertion order, which must run in
@@ -276,7 +275,7 @@ public class ImagenPentagramaScript : MonoBehaviour
 
     void loadNewImage(string key)
     {
-        if (File.Exists(imagenes[key].ToString()))
+        if (File.Exists(imagenes[key]))
         {
             Texture2D txtFondo = null;
 

@@ -74,8 +74,7 @@ public class VideoPentagramaScript : MonoBehaviour
             // key.
             String urlImage = Application.persistentDataPath+"/" + GameState.Instance.ActiveUserAge + "_" + GameState.Instance.ActiveUserLanguaje+"/"+ ((IDictionary)gameData["fondos"])[key];
 
-            PestanyaVideoPentagramaScript prefab = null;
-            prefab = GameObject.Instantiate(pestanyaPrefab.gameObject).GetComponent<PestanyaVideoPentagramaScript>();
+            PestanyaVideoPentagramaScript prefab = GameObject.Instantiate(pestanyaPrefab).GetComponent<PestanyaVideoPentagramaScript>();
             prefab.transform.SetParent(pestanyaPrefab.transform.parent, false);
             prefab.gameObject.SetActive(true);
 
