@@ -119,7 +119,6 @@ public class CPKPicture : MonoBehaviour
         // Layering order is fill buffer first, then draw strokes over it, then outlines on top of
         // both.
         Texture2D top = bb1.GetComponent<MeshRenderer>().material.mainTexture as Texture2D;
-        Texture drawTop =  bd.GetComponent<MeshRenderer>().material.mainTexture;
         List<Color32> colors32 = AddLines(AddDraw(new List<Color32>(top.GetPixels32())), false);
 
         Texture2D texture = new Texture2D(top.width, top.height);
@@ -312,7 +311,7 @@ public class CPKPicture : MonoBehaviour
     {
         // Alpha 0 makes the draw layer see-through until something is painted. The channels are
         // truncated, so for example 0.5 × 255 gives 127.
-        Color32 col = new Color32((byte)((float)backgroundColor.r * 255.0f), (byte)((float)backgroundColor.g * 255.0f), (byte)((float)backgroundColor.b * 255.0f), (byte)0);
+        Color32 col = new Color32((byte)(backgroundColor.r * 255.0f), (byte)(backgroundColor.g * 255.0f), (byte)(backgroundColor.b * 255.0f), 0);
         for (int i = 0; i < colors32Draw.Length; i++)
         {
             colors32Draw[i] = col;
@@ -682,7 +681,7 @@ public class CPKPicture : MonoBehaviour
 							}
 							else
 							{
-								colors32Draw[i * texWidth + j] = new Color32((byte)((float)backgroundColor.r * 255.0f), (byte)((float)backgroundColor.g * 255.0f), (byte)((float)backgroundColor.b * 255.0f), 0);
+								colors32Draw[i * texWidth + j] = new Color32((byte)(backgroundColor.r * 255.0f), (byte)(backgroundColor.g * 255.0f), (byte)(backgroundColor.b * 255.0f), 0);
 							}
 						}
 					}

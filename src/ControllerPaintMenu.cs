@@ -75,11 +75,9 @@ public class ControllerPaintMenu : MonoBehaviour  {
     }
     float width = 1.0f;
     float height = 1.0f;
-    int screenWidth  = Screen.width;
 
 
     for(int i= 0; i < NUMTILES; ++i) {
-      tk2dSprite sprite = drawTiles[i];
       Debug.Log(Screen.height + " POSICION TILE " + (i+1)+ ": " + drawTiles [i].transform.position);
 
       // The added collider gets a depth of 0.4 (extent 0.2 each way) so a flat sprite can still be
@@ -217,7 +215,7 @@ public class ControllerPaintMenu : MonoBehaviour  {
       int numtile = (int)paramsArray [0];
       Texture2D texture = (Texture2D)paramsArray [1];
 
-      tk2dSpriteCollectionSize scSize   = (tk2dSpriteCollectionSize.ForTk2dCamera());
+      tk2dSpriteCollectionSize scSize   = tk2dSpriteCollectionSize.ForTk2dCamera();
       Debug.Log("UPDATE TILE" + numtile);
       // The first update of a tile builds a sprite collection from the texture; later updates only
       // swap the material's texture, so texture size is fixed by the first call.
@@ -726,7 +724,6 @@ public class ControllerPaintMenu : MonoBehaviour  {
   /// stays zero for later moves.
   /// </summary>
   public void takeSnapShot(){
-    float mymenu_speed = Menu_speed;
     Menu_speed = 0.0f;
     StartCoroutine(hideALL());
     StartCoroutine(hideMenu());

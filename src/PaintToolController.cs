@@ -103,8 +103,8 @@ public class PaintToolController : MonoBehaviour
         {
             //DIBUJANDO UN PUNTO
             Vector3 vecPoint = TouchedPoints[TouchedPoints.Count - 1]; //punto
-            Object newBrush = Instantiate(Brush, new Vector3(vecPoint.x, vecPoint.y, -1f), Quaternion.identity);
-            ((Transform)newBrush).gameObject.SetActive(true);
+            Transform newBrush = Instantiate(Brush, new Vector3(vecPoint.x, vecPoint.y, -1f), Quaternion.identity);
+            newBrush.gameObject.SetActive(true);
             Debug.Log(">>>>>>> Poniendo punto unico.");
         }
         else
@@ -119,9 +119,9 @@ public class PaintToolController : MonoBehaviour
             for (int i = 0; i < 20; i++)
             {
                 Vector3 lerpedVector = Vector3.Lerp(lastVecPoint, vecPoint, t);
-                Object newBrush = Instantiate(Brush, new Vector3(lerpedVector.x, lerpedVector.y, -1f),
+                Transform newBrush = Instantiate(Brush, new Vector3(lerpedVector.x, lerpedVector.y, -1f),
                     Quaternion.identity);
-                ((Transform)newBrush).gameObject.SetActive(true);
+                newBrush.gameObject.SetActive(true);
                 t += 0.05f;
             }
         }
