@@ -6,7 +6,7 @@ public class NewPaintToolScript : MonoBehaviour
     RaycastHit2D hitInfo;
     public float radius;
     public Color InitialColor;
-    Vector2 opos;
+    Vector2 pressedPixel;
 
     private void Update(){
         if(Input.GetMouseButton(0)){
@@ -14,7 +14,7 @@ public class NewPaintToolScript : MonoBehaviour
             hitInfo = Physics2D.Raycast(worldPoint,Vector2.zero);
             // The pressed point in the sprite's texture pixels.
             Sprite sprite = GetComponent<SpriteRenderer>().sprite;
-            opos = (Vector2)(transform.InverseTransformPoint(worldPoint) * sprite.pixelsPerUnit) + sprite.pivot;
+            pressedPixel = (Vector2)(transform.InverseTransformPoint(worldPoint) * sprite.pixelsPerUnit) + sprite.pivot;
             // Runs before the hit test, so while the button is held the texture is rebuilt every
             // frame, and twice on frames that hit a collider.
             UpdateTexture();
@@ -38,8 +38,8 @@ public class NewPaintToolScript : MonoBehaviour
         Texture2D texture = new Texture2D(copiedTexture2D.width, copiedTexture2D.height);
         texture.filterMode = FilterMode.Bilinear;
         texture.wrapMode = TextureWrapMode.Clamp;
-        float x = opos.x;
-        float y = opos.y;
+        float x = pressedPixel.x;
+        float y = pressedPixel.y;
         for (var x1 = 0; x1 < texture.width; x1++)
         {
             for (var y1 = 0; y1 < texture.height; y1++)
