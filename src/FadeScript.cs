@@ -25,7 +25,7 @@ public class FadeScript : MonoBehaviour
     {
         gameObject.GetComponent<BoxCollider>().enabled = true;
         fadeSprite.color = new Color(fadeSprite.color.r,fadeSprite.color.g,fadeSprite.color.b,1.0f);
-        gameObject.GetComponent<tk2dCameraAnchor>().AnchorCamera = GameObject.Find("MainCamera").gameObject.GetComponent<Camera>();
+        gameObject.GetComponent<tk2dCameraAnchor>().AnchorCamera = GameObject.Find("MainCamera").GetComponent<Camera>();
 
     }
     /// <summary>

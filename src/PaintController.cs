@@ -29,20 +29,20 @@ public class PaintController : MonoBehaviour {
     /// </summary>
     private void disableAllBrushes()
     {
-        EraserBrush.gameObject.SetActive(false);
+        EraserBrush.SetActive(false);
     }
 
     private void enableWaxBrush()
     {
 
         disableAllBrushes();
-        WaxBrush.gameObject.SetActive(true);
+        WaxBrush.SetActive(true);
     }
 
     private void enableEraserBrush()
     {
         disableAllBrushes();
-        EraserBrush.gameObject.SetActive(true);
+        EraserBrush.SetActive(true);
     }
 
 

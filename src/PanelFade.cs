@@ -48,9 +48,9 @@ public class PanelFade : MonoBehaviour {
     {
         if( canFade )
         {
-            if (base.gameObject.GetComponentInChildren<RawImage>() != null)
+            if (gameObject.GetComponentInChildren<RawImage>() != null)
             {
-                base.gameObject.GetComponentInChildren<RawImage>().gameObject.SetActive(true);
+                gameObject.GetComponentInChildren<RawImage>().gameObject.SetActive(true);
             }
             // At a 0.5 s fadeTime a 1/60 s frame moves alpha by about 0.033, so a full fade takes
             // about 30 frames.
