@@ -53,7 +53,7 @@ public class VideoPentagramaScript : MonoBehaviour
         subTitulo.text = (string)gameData["subTitulo"];
 
         // Downloaded content lives under persistentDataPath in a folder named "<age>_<language>".
-        String urlFondo = Application.persistentDataPath+"/"+ GameState.Instance.ActiveUserAge+ "_"+ GameState.Instance.ActiveUserLanguaje+"/" + (string)gameData["fondo"];
+        String urlFondo = Application.persistentDataPath+"/"+ GameState.Instance.ActiveUserAge+ "_"+ GameState.Instance.ActiveUserLanguaje+"/" + gameData["fondo"];
 
         Texture2D txtFondo = null;
         if (File.Exists(urlFondo))
