@@ -65,18 +65,18 @@ public class ImagenPentagramaScript : MonoBehaviour
         }
 
         // Image keys are start times in seconds, and "0" is the picture shown from the start.
-        if (File.Exists(imagenes["0"]))
+        if (File.Exists(imagenes[preKey]))
         {
             Texture2D txtFondo = null;
 
-            byte[] getData = File.ReadAllBytes(imagenes["0"]);
+            byte[] getData = File.ReadAllBytes(imagenes[preKey]);
             txtFondo = new Texture2D(2, 2);
             txtFondo.LoadImage(getData);
 
             fondoImagen.texture = txtFondo;
             // The texture name stores the key so Update can tell whether that picture is already
             // shown.
-            fondoImagen.texture.name = "0";
+            fondoImagen.texture.name = preKey;
 
             // Fits the image inside 1682x900 with its aspect ratio kept, like the other fit code
             // but with a different height.
@@ -192,7 +192,7 @@ public class ImagenPentagramaScript : MonoBehaviour
         if (audio != null)
         {
             audio.Stop();
-            loadNewImage("0");
+            loadNewImage(preKey);
         }
 
         audio.time = 0;
