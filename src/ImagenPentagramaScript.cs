@@ -81,18 +81,18 @@ public class ImagenPentagramaScript : MonoBehaviour
             // Fits the image inside 1682x900 with its aspect ratio kept, like the other fit code
             // but with a different height.
             Vector2 fondoTam = new Vector2(1682, 900);
-            Vector2 ajusti;
+            Vector2 ajuste;
 
             if ((fondoTam.x / txtFondo.width) < (fondoTam.y / txtFondo.height))
             {
-                ajusti = new Vector2(fondoTam.x / txtFondo.width, fondoTam.x / txtFondo.width);
+                ajuste = new Vector2(fondoTam.x / txtFondo.width, fondoTam.x / txtFondo.width);
             }
             else
             {
-                ajusti = new Vector2(fondoTam.y / txtFondo.height, fondoTam.y / txtFondo.height);
+                ajuste = new Vector2(fondoTam.y / txtFondo.height, fondoTam.y / txtFondo.height);
             }
 
-            fondoImagen.GetComponent<RectTransform>().sizeDelta = new Vector2(txtFondo.width * ajusti.x, txtFondo.height * ajusti.y);
+            fondoImagen.GetComponent<RectTransform>().sizeDelta = new Vector2(txtFondo.width * ajuste.x, txtFondo.height * ajuste.y);
         }
 
         foreach (string key in ((IDictionary)gameData["pistas"]).Keys)
@@ -288,18 +288,18 @@ public class ImagenPentagramaScript : MonoBehaviour
 
             // Same fit as in loadData, but with a 856 height box.
             Vector2 fondoTam = new Vector2(1682, 856);
-            Vector2 ajusti;
+            Vector2 ajuste;
 
             if ((fondoTam.x / txtFondo.width) < (fondoTam.y / txtFondo.height))
             {
-                ajusti = new Vector2(fondoTam.x / txtFondo.width, fondoTam.x / txtFondo.width);
+                ajuste = new Vector2(fondoTam.x / txtFondo.width, fondoTam.x / txtFondo.width);
             }
             else
             {
-                ajusti = new Vector2(fondoTam.y / txtFondo.height, fondoTam.y / txtFondo.height);
+                ajuste = new Vector2(fondoTam.y / txtFondo.height, fondoTam.y / txtFondo.height);
             }
 
-            fondoImagen.GetComponent<RectTransform>().sizeDelta = new Vector2(txtFondo.width * ajusti.x, txtFondo.height * ajusti.y);
+            fondoImagen.GetComponent<RectTransform>().sizeDelta = new Vector2(txtFondo.width * ajuste.x, txtFondo.height * ajuste.y);
         }
     }
 }

@@ -86,18 +86,18 @@ public class ImagenesActivityScript : MonoBehaviour
             // Fits the image inside 1682x1116 while keeping its aspect ratio, using the smaller
             // scale factor; for example a 3364x1116 image scales by 0.5 to 1682x558.
             Vector2 fondoTam = new Vector2(1682, 1116);
-            Vector2 ajusti;
+            Vector2 ajuste;
 
             if ((fondoTam.x / txtFondo.width) < (fondoTam.y / txtFondo.height))
             {
-                ajusti = new Vector2(fondoTam.x / txtFondo.width, fondoTam.x / txtFondo.width);
+                ajuste = new Vector2(fondoTam.x / txtFondo.width, fondoTam.x / txtFondo.width);
             }
             else
             {
-                ajusti = new Vector2(fondoTam.y / txtFondo.height, fondoTam.y / txtFondo.height);
+                ajuste = new Vector2(fondoTam.y / txtFondo.height, fondoTam.y / txtFondo.height);
             }
 
-            fondoImagen.GetComponent<RectTransform>().sizeDelta = new Vector2(txtFondo.width * ajusti.x, txtFondo.height * ajusti.y);
+            fondoImagen.GetComponent<RectTransform>().sizeDelta = new Vector2(txtFondo.width * ajuste.x, txtFondo.height * ajuste.y);
         }
 
         if (imagenes.Keys.Count > 1)

@@ -230,19 +230,19 @@ public class VideoPentagramaScript : MonoBehaviour
             // Fits the picture inside 1682x900 with its aspect ratio kept, as the pictures with
             // music screen does above its audio tool.
             Vector2 fondoTam = new Vector2(1682, 900);
-            Vector2 ajusti;
+            Vector2 ajuste;
 
             if ((fondoTam.x / txtFondo.width) < (fondoTam.y / txtFondo.height))
             {
-                ajusti = new Vector2(fondoTam.x / txtFondo.width, fondoTam.x / txtFondo.width);
+                ajuste = new Vector2(fondoTam.x / txtFondo.width, fondoTam.x / txtFondo.width);
             }
             else
             {
-                ajusti = new Vector2(fondoTam.y / txtFondo.height, fondoTam.y / txtFondo.height);
+                ajuste = new Vector2(fondoTam.y / txtFondo.height, fondoTam.y / txtFondo.height);
             }
 
-            placeholder.GetComponent<RectTransform>().sizeDelta = new Vector2(txtFondo.width * ajusti.x, txtFondo.height * ajusti.y);
-            imgVideo.GetComponent<RectTransform>().sizeDelta = new Vector2(txtFondo.width * ajusti.x, txtFondo.height * ajusti.y);
+            placeholder.GetComponent<RectTransform>().sizeDelta = new Vector2(txtFondo.width * ajuste.x, txtFondo.height * ajuste.y);
+            imgVideo.GetComponent<RectTransform>().sizeDelta = new Vector2(txtFondo.width * ajuste.x, txtFondo.height * ajuste.y);
         }
     }
 }
